@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="FWcode.ashx.cs" Class="ellavan.web.Ajax.FWcode" %>

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="QR.ashx.cs" Class="ellavan.web.QR" %>

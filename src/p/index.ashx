@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" CodeBehind="index.ashx.cs" Class="ellavan.web.p.index" %>
