@@ -110,9 +110,7 @@ namespace ellavan.web.Ajax
                             reply = restSharp.Content;
                             DateTime dt2 = DateTime.Now.ToUniversalTime();;//记录返回时间
                             TimeSpan ts = dt2.Subtract(dt1);
-                            // ts.Seconds drops whole minutes, so calls over a minute are logged
-                            // short.
-                            AppLog.Write("OUT-[guid:" + guid + "][reply:" + reply + "] T" + ts.Seconds + "-" + ts.Milliseconds);
+                            AppLog.Write("OUT-[guid:" + guid + "][reply:" + reply + "] T" + (int)ts.TotalSeconds + "-" + ts.Milliseconds);
                         }
                         catch (Exception ex)
                         {
