@@ -49,8 +49,7 @@ namespace ellavan.web
                 if (preferredCulture != null)
                 {
                     string language2 = preferredCulture.ToString().ToLower();
-                    // Comparisons are made on the lowercased tag, so a mixed-case entry such as
-                    // "ar-AE" below never matches.
+                    // Comparisons are made on the lowercased tag.
                     if (language2.Equals("zh") || language2.Equals("zh-hant") || language2.Equals("zh-mo") ||
                        language2.Equals("zh-tw") || language2.Equals("zh-hk") || language2.Equals("zh-hans") ||
                        language2.Equals("zh-sg"))
@@ -81,7 +80,7 @@ namespace ellavan.web
                         preferredCulture = "en-us"; //英文
                         Session["PreferredCulture"] = preferredCulture;
                     }
-                    else if (language2.Equals("ar") || language2.Equals("ar-dz") || language2.Equals("ar-AE") ||
+                    else if (language2.Equals("ar") || language2.Equals("ar-dz") || language2.Equals("ar-ae") ||
                              language2.Equals("ar-om") || language2.Equals("ar-eg") || language2.Equals("ar-bh") ||
                              language2.Equals("ar-kw") || language2.Equals("ar-qa") || language2.Equals("ar-lb") ||
                              language2.Equals("ar-ly") || language2.Equals("ar-ma") || language2.Equals("ar-tn") ||
