@@ -34,9 +34,7 @@ namespace ellavan.web
             var strs = strUrl.Split(new char[] { '?' });
             if (strs.Length > 1)
             {
-                // The appended "/p/..." follows the configured base url as is, so a base ending in
-                // "/" gives a double slash.
-                context.Response.Redirect(mailurl + "/p/index.ashx?pcode=?" + strs[1], false);
+                context.Response.Redirect(mailurl + "p/index.ashx?pcode=?" + strs[1], false);
             }
             else
             {
