@@ -52,7 +52,7 @@ while (true)
 
 (int, string) Check(NameValueCollection form)
 {
-    if (form["access_token"] == null || !tokens.Contains(form["access_token"]!))
+    if (!tokens.Contains(form["access_token"]!))
     {
         return (401, "invalid access_token");
     }
