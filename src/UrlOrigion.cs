@@ -32,9 +32,8 @@ namespace ellavan.web
 
             string reg1 = @"^\/\?(\d{17})(\w{5})$";
             string reg2 = @"^\/\?(\d{17,100})(\w{5})$";
-            // Matches any path ending in "/?" plus 1 to 100 word characters, so it also covers
-            // everything reg1 and reg2 match.
-            string reg3 = @"\/\?(\w{1,100})$";
+            // Matches the site root "/?" plus 1 to 100 word characters.
+            string reg3 = @"^\/\?(\w{1,100})$";
             if (Regex.IsMatch(currentUrl.Trim(), reg1) || Regex.IsMatch(currentUrl.Trim(), reg2) || Regex.IsMatch(currentUrl.Trim(), reg3))
             {
                 // The code keeps its leading "?" position in pcode, e.g. "/?ABC" redirects with
