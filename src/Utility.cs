@@ -112,8 +112,7 @@ namespace ellavan.web
 
             foreach (string s in str)
             {
-                var str1 = @"select|insert|delete|from|count\(|drop table|update|truncate|asc\
-                                (|mid\(|char\(|xp_cmdshell|exec   master|netlocalgroup administrators|:|net user|""|or|and|)";
+                var str1 = @"select|insert|delete|from|count\(|drop table|update|truncate|asc\(|mid\(|char\(|xp_cmdshell|exec   master|netlocalgroup administrators|:|net user|""|or|and";
 
                 if (System.Text.RegularExpressions.Regex.IsMatch(s, str1, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                 {
