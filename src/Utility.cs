@@ -135,7 +135,7 @@ namespace ellavan.web
                 string ipGetType = string.Empty;
                 try
                 {
-                    ipGetType = System.Configuration.ConfigurationManager.AppSettings["ipgetType"];
+                    ipGetType = System.Configuration.ConfigurationManager.AppSettings["ipgetType"] ?? "HTTP_X_FORWARDED_FOR";
                 }
                 catch (Exception)
                 {
@@ -145,11 +145,11 @@ namespace ellavan.web
                 clientIP = header.Get(ipGetType);
                 if (!string.IsNullOrEmpty(clientIP))
                 {
-                    // Keeps the first entry of a forwarded list; splitting on ':' trims an IPv4
-                    // port but also cuts an IPv6 address.
+                    // Keeps the first entry of a forwarded list; a single ':' is an IPv4 port and is
+                    // trimmed, while an IPv6 address is kept whole.
                     if (clientIP.Contains(',')) clientIP = clientIP.Split(',')[0].Trim().ToString().Trim();
                     else if (clientIP.Contains(' ')) clientIP = clientIP.Split(' ')[0].Trim().ToString().Trim();
-                    else if (clientIP.Contains(':')) clientIP = clientIP.Split(':')[0].Trim().ToString().Trim();
+                    else if (clientIP.Count(c => c == ':') == 1) clientIP = clientIP.Split(':')[0].Trim().ToString().Trim();
                 }
 
             }
@@ -225,6 +225,7 @@ namespace ellavan.web
                                 return temparyIP[i]; //找到不是内网的地址
                             }
                         }
+                        strIPAddress = null; // only private or invalid addresses: REMOTE_ADDR is taken below
                     }
                     else if (IsIPAddress(strIPAddress)) //代理即是IP格式
                     {

@@ -76,14 +76,17 @@ namespace ellavan.web.p
                     if (QRCode.Success)
                     {
                         var qcode = QRCode.DecodeEntity.Digit;
-                        // A decoded digit string of any other length produces no redirect and an
-                        // empty response.
                         if (qcode.Length == 16)
                         {
                             var fwurl = fw;
                             String cs = "?code=" + qcode + "&channelType=M";
                             fwurl = fwurl + cs;
                             context.Response.Redirect(fwurl, false);
+                        }
+                        else
+                        {
+                            AppLog.Write("解码失败--code:" + qcode, AppLog.LogMessageType.Error);
+                            context.Response.Redirect("../index.aspx?code=&channelType=M", false);
                         }
                     }
                     else
