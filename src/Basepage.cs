@@ -43,7 +43,7 @@ namespace ellavan.web
                 String[] userLanguages = Request.UserLanguages;
 
                 //若为返回值则直接取userLanguages[0];
-                string language = string.IsNullOrEmpty(LanguageName) ? Request.UserLanguages[0] : LanguageName;
+                string language = string.IsNullOrEmpty(LanguageName) ? userLanguages[0] : LanguageName;
                 Session["PreferredCulture"] = language;
                 Object preferredCulture = Session["PreferredCulture"];
                 if (preferredCulture != null)

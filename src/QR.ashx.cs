@@ -30,8 +30,7 @@ namespace ellavan.web
         public void ProcessRequest(HttpContext context)
         {
             String url = HttpContext.Current.Request.Url.AbsoluteUri;
-            var strUrl = url;
-            var strs = strUrl.Split(new char[] { '?' });
+            var strs = url.Split(new char[] { '?' });
             if (strs.Length > 1)
             {
                 context.Response.Redirect(mailurl + "p/index.ashx?pcode=?" + strs[1], false);

@@ -24,9 +24,7 @@ namespace ellavan.web
         {
             HttpApplication app = (HttpApplication)o;
 
-            HttpContext ctx = app.Context;
-
-            string currentUrl = app.Context.Request.RawUrl.ToString();
+            string currentUrl = app.Context.Request.RawUrl;
             // "=" is removed first so "/?=abc" is treated like "/?abc".
             currentUrl = currentUrl.Replace("=", "");
 

@@ -73,7 +73,7 @@ namespace ellavan.web
             try
             {
                 // A missing cookie makes this throw, which is returned as an empty string.
-                return HttpContext.Current.Request.Cookies[key].Value.ToString();
+                return HttpContext.Current.Request.Cookies[key].Value;
             }
             catch (Exception)
             {
@@ -147,9 +147,9 @@ namespace ellavan.web
                 {
                     // Keeps the first entry of a forwarded list; a single ':' is an IPv4 port and is
                     // trimmed, while an IPv6 address is kept whole.
-                    if (clientIP.Contains(',')) clientIP = clientIP.Split(',')[0].Trim().ToString().Trim();
-                    else if (clientIP.Contains(' ')) clientIP = clientIP.Split(' ')[0].Trim().ToString().Trim();
-                    else if (clientIP.Count(c => c == ':') == 1) clientIP = clientIP.Split(':')[0].Trim().ToString().Trim();
+                    if (clientIP.Contains(',')) clientIP = clientIP.Split(',')[0].Trim();
+                    else if (clientIP.Contains(' ')) clientIP = clientIP.Split(' ')[0].Trim();
+                    else if (clientIP.Count(c => c == ':') == 1) clientIP = clientIP.Split(':')[0].Trim();
                 }
 
             }
@@ -237,14 +237,6 @@ namespace ellavan.web
                     }
 
                 }
-
-                // Computed but not used afterwards.
-                string HTTP_X_FORWARDED_FOR = (HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"] != null
-                                               &&
-                                               HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"] !=
-                                               string.Empty)
-                    ? HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"]
-                    : HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"];
 
                 if (strIPAddress == null || strIPAddress == string.Empty)
                 {

@@ -68,7 +68,6 @@ namespace ellavan.web.Ajax
                     {
                         try
                         {
-                            var matIp = new Regex("[^0-9.]+", RegexOptions.Multiline);
                             // Keeps only the first dotted IPv4 address from the chosen header;
                             // empty when none is found.
                             ipResult = Utility.Extract(1, Utility.GetClientIP());
@@ -108,7 +107,7 @@ namespace ellavan.web.Ajax
                             request.AddParameter("bizparams", JsonConvert.SerializeObject(bizparams));
                             var restSharp = client.Execute(request);
                             reply = restSharp.Content;
-                            DateTime dt2 = DateTime.Now.ToUniversalTime();;//记录返回时间
+                            DateTime dt2 = DateTime.Now.ToUniversalTime();//记录返回时间
                             TimeSpan ts = dt2.Subtract(dt1);
                             AppLog.Write("OUT-[guid:" + guid + "][reply:" + reply + "] T" + (int)ts.TotalSeconds + "-" + ts.Milliseconds);
                         }

@@ -78,10 +78,7 @@ namespace ellavan.web.p
                         var qcode = QRCode.DecodeEntity.Digit;
                         if (qcode.Length == 16)
                         {
-                            var fwurl = fw;
-                            String cs = "?code=" + qcode + "&channelType=M";
-                            fwurl = fwurl + cs;
-                            context.Response.Redirect(fwurl, false);
+                            context.Response.Redirect(fw + "?code=" + qcode + "&channelType=M", false);
                         }
                         else
                         {
@@ -103,10 +100,7 @@ namespace ellavan.web.p
                     // always passes.
                     if (url1.Length == 16)
                     {
-                        var fwurl = fw;
-                        String cs = "?code=" + url1 + "&channelType=M";
-                        fwurl = fwurl + cs;
-                        context.Response.Redirect(fwurl, false);
+                        context.Response.Redirect(fw + "?code=" + url1 + "&channelType=M", false);
                     }
                     else
                     {
