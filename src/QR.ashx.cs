@@ -11,16 +11,16 @@ namespace ellavan.web
     /// </summary>
     public class QR : IHttpHandler
     {
-        private static String _mailurl;
-        private static String mailurl
+        private static String _baseurl;
+        private static String baseurl
         {
             get
             {
-                if (string.IsNullOrEmpty(_mailurl))
+                if (string.IsNullOrEmpty(_baseurl))
                 {
-                    _mailurl = ConfigurationManager.AppSettings["url"].Trim();
+                    _baseurl = ConfigurationManager.AppSettings["url"].Trim();
                 }
-                return _mailurl;
+                return _baseurl;
             }
         }
         /// <summary>
@@ -33,11 +33,11 @@ namespace ellavan.web
             var strs = url.Split(new char[] { '?' });
             if (strs.Length > 1)
             {
-                context.Response.Redirect(mailurl + "p/index.ashx?pcode=?" + strs[1], false);
+                context.Response.Redirect(baseurl + "p/index.ashx?pcode=?" + strs[1], false);
             }
             else
             {
-                context.Response.Redirect(mailurl + "index.aspx", false);
+                context.Response.Redirect(baseurl + "index.aspx", false);
             }
         }
 

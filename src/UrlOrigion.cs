@@ -36,8 +36,8 @@ namespace ellavan.web
             {
                 // The code keeps its leading "?" position in pcode, e.g. "/?ABC" redirects with
                 // pcode "?ABC".
-                var codeindex= currentUrl.Substring(currentUrl.IndexOf('?') + 1);
-                app.Context.Response.Redirect("~/p/index.ashx?pcode=?" + codeindex, false);
+                var scannedCode = currentUrl.Substring(currentUrl.IndexOf('?') + 1);
+                app.Context.Response.Redirect("~/p/index.ashx?pcode=?" + scannedCode, false);
             }
         }
     }

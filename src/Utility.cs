@@ -112,9 +112,9 @@ namespace ellavan.web
 
             foreach (string s in str)
             {
-                var str1 = @"select|insert|delete|from|count\(|drop table|update|truncate|asc\(|mid\(|char\(|xp_cmdshell|exec   master|netlocalgroup administrators|:|net user|""|or|and";
+                var keywords = @"select|insert|delete|from|count\(|drop table|update|truncate|asc\(|mid\(|char\(|xp_cmdshell|exec   master|netlocalgroup administrators|:|net user|""|or|and";
 
-                if (System.Text.RegularExpressions.Regex.IsMatch(s, str1, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+                if (System.Text.RegularExpressions.Regex.IsMatch(s, keywords, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                 {
                     return true;
                 }
@@ -214,15 +214,15 @@ namespace ellavan.web
                     else if (strIPAddress.IndexOf(".") != -1)
                     {
                         strIPAddress = strIPAddress.Replace(" ", "").Replace("'", "");
-                        string[] temparyIP = strIPAddress.Split(",;".ToCharArray());
-                        for (int i = 0; i < temparyIP.Length; i++)
+                        string[] forwardedIPs = strIPAddress.Split(",;".ToCharArray());
+                        for (int i = 0; i < forwardedIPs.Length; i++)
                         {
-                            if (IsIPAddress(temparyIP[i])
-                                && temparyIP[i].Substring(0, 3) != "10."
-                                && temparyIP[i].Substring(0, 7) != "192.168"
-                                && temparyIP[i].Substring(0, 7) != "172.16.")
+                            if (IsIPAddress(forwardedIPs[i])
+                                && forwardedIPs[i].Substring(0, 3) != "10."
+                                && forwardedIPs[i].Substring(0, 7) != "192.168"
+                                && forwardedIPs[i].Substring(0, 7) != "172.16.")
                             {
-                                return temparyIP[i]; //找到不是内网的地址
+                                return forwardedIPs[i]; //找到不是内网的地址
                             }
                         }
                         strIPAddress = null; // only private or invalid addresses: REMOTE_ADDR is taken below

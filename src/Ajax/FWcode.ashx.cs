@@ -26,7 +26,7 @@ namespace ellavan.web.Ajax
             String reply = null;
             String guid = Guid.NewGuid().ToString().Replace("-", "").Trim();
             // Start time in UTC, used for the elapsed time logged with the reply.
-            DateTime dt1 = DateTime.Now.ToUniversalTime();//记录接收到请求的时间
+            DateTime requestTime = DateTime.Now.ToUniversalTime();//记录接收到请求的时间
             try
             {
                 context.Response.ContentType = "text/plain";
@@ -35,7 +35,7 @@ namespace ellavan.web.Ajax
                 String info = context.Request.Form["info"];
                 String channelType = context.Request.Form["channelType"];
                 String ipResult = string.Empty;
-                String ipadress = string.Empty;
+                String ipAddress = string.Empty;
                 Regex regex = new Regex(@"(\d{16})");
                 // Identifies this call to the remote service; separate from guid, which only ties
                 // log lines together.
@@ -73,11 +73,11 @@ namespace ellavan.web.Ajax
                             ipResult = Utility.Extract(1, Utility.GetClientIP());
                             AppLog.Write(" ipResult address：" + ipResult.Trim());
 
-                            ipadress = ipResult.Trim();
+                            ipAddress = ipResult.Trim();
 
-                            TokenManager _client = new TokenManager(tokenurl, accessKey, accessSecret);
-                            String token = _client.GetToken();
-                            String message = _client.Message;
+                            TokenManager tokenManager = new TokenManager(tokenurl, accessKey, accessSecret);
+                            String token = tokenManager.GetToken();
+                            String message = tokenManager.Message;
                             // A missing token is only logged; the call below still goes out with
                             // an empty access_token.
                             if (string.IsNullOrEmpty(token))
@@ -95,7 +95,7 @@ namespace ellavan.web.Ajax
                             var bizparams = new
                             {
                                 ToInfo = ToInfo,
-                                ip = ipadress,
+                                ip = ipAddress,
                                 txt_WebBrowser = info,
                                 channelType = channelType,
                                 language = language,
@@ -105,10 +105,10 @@ namespace ellavan.web.Ajax
                             // The business fields are sent as one JSON string in a single form
                             // field.
                             request.AddParameter("bizparams", JsonConvert.SerializeObject(bizparams));
-                            var restSharp = client.Execute(request);
-                            reply = restSharp.Content;
-                            DateTime dt2 = DateTime.Now.ToUniversalTime();//记录返回时间
-                            TimeSpan ts = dt2.Subtract(dt1);
+                            var restResponse = client.Execute(request);
+                            reply = restResponse.Content;
+                            DateTime replyTime = DateTime.Now.ToUniversalTime();//记录返回时间
+                            TimeSpan ts = replyTime.Subtract(requestTime);
                             AppLog.Write("OUT-[guid:" + guid + "][reply:" + reply + "] T" + (int)ts.TotalSeconds + "-" + ts.Milliseconds);
                         }
                         catch (Exception ex)

@@ -17,16 +17,16 @@ namespace ellavan.web.p
         /// Cached for the process lifetime once read; a missing "url" setting throws on Trim and is
         /// retried on the next request.
         /// </summary>
-        private static String _mailurl;
-        private static String mailurl
+        private static String _baseurl;
+        private static String baseurl
         {
             get
             {
-                if (string.IsNullOrEmpty(_mailurl))
+                if (string.IsNullOrEmpty(_baseurl))
                 {
-                    _mailurl = ConfigurationManager.AppSettings["url"].Trim();
+                    _baseurl = ConfigurationManager.AppSettings["url"].Trim();
                 }
-                return _mailurl;
+                return _baseurl;
             }
         }
 
@@ -56,7 +56,7 @@ namespace ellavan.web.p
                 String pcode = context.Request["pcode"] ?? "";
                 if (pcode != "")
                 {
-                    url = mailurl + pcode;
+                    url = baseurl + pcode;
                 }
                 else
                 {
@@ -95,16 +95,16 @@ namespace ellavan.web.p
                 else
                 {
                     //不使用二维码，直接传递参数
-                    String url1 = pcode.Substring(2, 16);
+                    String passedCode = pcode.Substring(2, 16);
                     // Substring(2, 16) returns exactly 16 characters or throws, so this test
                     // always passes.
-                    if (url1.Length == 16)
+                    if (passedCode.Length == 16)
                     {
-                        context.Response.Redirect(fw + "?code=" + url1 + "&channelType=M", false);
+                        context.Response.Redirect(fw + "?code=" + passedCode + "&channelType=M", false);
                     }
                     else
                     {
-                        AppLog.Write("解码失败--code:" + url1, AppLog.LogMessageType.Error);
+                        AppLog.Write("解码失败--code:" + passedCode, AppLog.LogMessageType.Error);
                         context.Response.Redirect("../index.aspx?&channelType=M", false);
                     }
 
